@@ -19,8 +19,9 @@ namespace DraviLor.Tests
     /// </summary>
     sealed class Ui : IDisposable
     {
-        static readonly string Receiver = Path.Combine(Path.GetTempPath(), "dravilor-receiver-" + Guid.NewGuid());
-        static readonly string Log = Path.GetTempFileName();
+        static readonly string Folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "dravilor-tests")).FullName;
+        static readonly string Receiver = Path.Combine(Folder, "receiver");
+        static readonly string Log = Path.Combine(Folder, "stderr.log");
 
         [DllImport("libc")] static extern int open(string path, int flags);
         [DllImport("libc")] static extern int dup2(int oldfd, int newfd);
@@ -28,7 +29,10 @@ namespace DraviLor.Tests
         static Ui()
         {
             Environment.SetEnvironmentVariable("RECEIVER_FILE", Receiver);
-            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Receiver + "-registry");
+            // Mono keeps HKCU under ~/.mono/registry; the tests use a folder of their own.
+            typeof(Microsoft.Win32.RegistryKey).Assembly.GetType("Microsoft.Win32.KeyHandler")
+                .GetField("user_store", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, Path.Combine(Folder, "registry"));
+            File.WriteAllText(Log, "");
             dup2(open(Log, 0x401 /* O_WRONLY | O_APPEND */), 2);
         }
 
