@@ -124,6 +124,7 @@ namespace DraviLor
             picBack.Image = _myCommon.CurFive;
             btnNext.NormalImage = _myCommon.CurEnterBind;
             btnNext.Location = new Point(335, 350);
+            ChangeID.BackgroundImage = _myCommon.CurChangeID;
         }
         /// <summary>
         /// InitFile sets _myHid.IntVidPid, so it must run before FindTheHid.

@@ -28,15 +28,18 @@ namespace DraviLor.Tests
         }
 
         [Theory]
-        [InlineData("English", "_5_ENG", 400, 146)]
-        [InlineData("", "_5_CHN", 111, 167)]
-        [InlineData(null, "_5_CHN", 111, 167)]
-        public void TheSavedLanguageChoosesTheImagesAndTheCountdownPlace(string language, string background, int x, int y)
+        [InlineData("English", "_5_ENG", "ChangeID_ENG", 400, 146)]
+        [InlineData("", "_5_CHN", "ChangeID_CHN", 111, 167)]
+        [InlineData(null, "_5_CHN", "ChangeID_CHN", 111, 167)]
+        public void TheSavedLanguageChoosesTheImagesAndTheCountdownPlace(string language, string background, string changeId, int x, int y)
         {
             Ui.Language(language);
             using (var ui = new Ui("1a81:1004"))
             {
                 Assert.Equal(Ui.Pixel(Ui.Resource(background)), Ui.Pixel(ui.Background));
+                Image button = ui.Get<Control>("ChangeID").BackgroundImage;
+                Assert.Same(ui.Common.CurChangeID, button);
+                Assert.Equal(Ui.Pixel(Ui.Resource(changeId)), Ui.Pixel(button));
                 ui.Click("btnNext");
                 Assert.Equal(new Point(x, y), ui.Get<Control>("labTime").Location);
             }
