@@ -133,8 +133,6 @@ namespace DraviLor.Tests
             IntPtr broadcast = Marshal.AllocHGlobal(28 + (devicePathName.Length + 1) * 2);
             Marshal.WriteInt32(broadcast, 0, 28 + (devicePathName.Length + 1) * 2);
             Marshal.WriteInt32(broadcast, 4, 5); // DBT_DEVTYP_DEVICEINTERFACE
-            Marshal.WriteInt32(broadcast, 8, 0);
-            Marshal.Copy(new byte[16], 0, broadcast + 12, 16);
             Marshal.Copy((devicePathName + "\0").ToCharArray(), 0, broadcast + 28, devicePathName.Length + 1);
             Send(0x0219, (IntPtr)0x8004, broadcast); // DBT_DEVICEREMOVECOMPLETE
             Marshal.FreeHGlobal(broadcast);
