@@ -260,13 +260,13 @@ namespace DraviLor
                         this.Activate();
                     }
                 }
-                // The base handler runs after the custom handling. Any exception, including one
-                // from the base handler, is swallowed.
-                base.WndProc(ref m);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Application.OnThreadException(ex);
             }
+            // The base handler runs after the custom handling, even when that threw.
+            base.WndProc(ref m);
         }
 
         /// <summary>
@@ -707,8 +707,8 @@ namespace DraviLor
 
             }
             // The countdown ran out without a reply. Finish stays disabled and only Back is
-            // offered.
-            if (TimeCount == 0)//绑定失败
+            // offered. A reply on the last tick still counts as success.
+            if (TimeCount == 0 && !ConnectMouseSucceed)//绑定失败
             {
                 timer1.Enabled = false;
                 labTime.Visible = false;
