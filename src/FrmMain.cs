@@ -478,9 +478,9 @@ namespace DraviLor
                         Thread.Sleep(50);
                     }
                 }
-                // Bind is requested even when the ID check was skipped. SetOutReorts does nothing
+                // Bind is requested even when the ID check was skipped. SetOutReports does nothing
                 // without a valid write handle.
-                SetOutReorts("SetFeatureBind");
+                SetOutReports("SetFeatureBind");
             }
             else
             {
@@ -519,7 +519,7 @@ namespace DraviLor
                         Thread.Sleep(50);
                     }
                 }
-                SetOutReorts("SetFeatureNewBind");
+                SetOutReports("SetFeatureNewBind");
             }
         }
 
@@ -542,7 +542,7 @@ namespace DraviLor
                     _myHid.IsNewDevice();
                     if (!_myHid.isNewVer)
                     {
-                        if (SetOutReorts("Set_MID"))
+                        if (SetOutReports("Set_MID"))
                         {
                             // The button is disabled after a successful reset, so the ID can be
                             // reset only once per run.
@@ -558,7 +558,7 @@ namespace DraviLor
                     }
                     else
                     {
-                        if (SetOutReorts("Set_NEWMID"))
+                        if (SetOutReports("Set_NEWMID"))
                         {
                             this.ChangeID.Enabled = false;
                             this.ChangeID.BackgroundImage = _myCommon.CurChangeIDed;
@@ -664,7 +664,7 @@ namespace DraviLor
             // once-per-second ticks.
             if (!_myHid.isNewVer)
             {
-                if (SetOutReorts("SetFeatureGetMid"))
+                if (SetOutReports("SetFeatureGetMid"))
                 {
                     ConnectMouseSucceed = true;
                     timer1.Enabled = false;
@@ -683,7 +683,7 @@ namespace DraviLor
             }
             else
             {
-                if (SetOutReorts("SetFeatureNewGetMid"))
+                if (SetOutReports("SetFeatureNewGetMid"))
                 {
                     ConnectMouseSucceed = true;
                     timer1.Enabled = false;
@@ -758,7 +758,7 @@ namespace DraviLor
         /// receivers use 2 (read ID), 8 (write ID) and 7 (bind). Newer ones use 194, 200 and 199.
         /// Bytes 3..7 are zeroed here, and byte 2 is set per case.
         /// </summary>
-        private bool SetOutReorts(string action)
+        private bool SetOutReports(string action)
         {
             byte[] byData = new byte[6];
             byte[] OutputReportBuffer = new byte[8];//Write a Feature report
