@@ -206,19 +206,19 @@ namespace DraviLor
         }
         #region Default Instance
 
-        private static FrmMain transDefaultFormFrmMain = null;
+        private static FrmMain defaultInstance = null;
         /// <summary>
         /// Created on first access. This is separate from FrmMy, which Load sets.
         /// </summary>
-        internal static FrmMain TransDefaultFormFrmMain
+        internal static FrmMain DefaultInstance
         {
             get
             {
-                if (transDefaultFormFrmMain == null)
+                if (defaultInstance == null)
                 {
-                    transDefaultFormFrmMain = new FrmMain();
+                    defaultInstance = new FrmMain();
                 }
-                return transDefaultFormFrmMain;
+                return defaultInstance;
             }
         }
         #endregion

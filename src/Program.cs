@@ -18,7 +18,7 @@ namespace DraviLor
                 FrmMain.HandleRunningInstance(instance);
                 return;
             }
-            Application.Run(FrmMain.TransDefaultFormFrmMain);
+            Application.Run(FrmMain.DefaultInstance);
         }
     }
 }
