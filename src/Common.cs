@@ -116,8 +116,6 @@ namespace DraviLor
                 //第二个参数为：目标文件全名路径，如果文件存在，则覆盖
                 f.CopyTo(dPath + @"\" + f.Name, true); 
             }
-            //创建一个目录信息
-            DirectoryInfo dfolder = new DirectoryInfo(dPath);
             //得到当前源目录下的所有子目录文件
             DirectoryInfo[] folder = dir.GetDirectories();
             //遍历该文件集
@@ -351,7 +349,7 @@ namespace DraviLor
         /// <summary>
         /// 工具的USBVP目录
         /// </summary>
-        public string USBVPFolderDir        = Application.StartupPath.ToString() + @"\USBVP";
+        public string USBVPFolderDir        = Application.StartupPath + @"\USBVP";
         /// <summary>
         /// 该工具生成USBVP给应用程序使用的目录
         /// </summary>

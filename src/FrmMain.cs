@@ -277,8 +277,7 @@ namespace DraviLor
         {
             ushort high = System.Convert.ToUInt16(a);
             ushort low = System.Convert.ToUInt16(b);
-            int result = (int)high << 16 | low;
-            return result;
+            return high << 16 | low;
         }
         #region Click Event
         private void btnMin_Click( System.Object sender, System.EventArgs e)
