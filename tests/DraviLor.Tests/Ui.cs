@@ -7,6 +7,7 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
+using HIDClass;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -132,9 +133,9 @@ namespace DraviLor.Tests
         {
             IntPtr broadcast = Marshal.AllocHGlobal(28 + (devicePathName.Length + 1) * 2);
             Marshal.WriteInt32(broadcast, 0, 28 + (devicePathName.Length + 1) * 2);
-            Marshal.WriteInt32(broadcast, 4, 5); // DBT_DEVTYP_DEVICEINTERFACE
+            Marshal.WriteInt32(broadcast, 4, DeviceManagement.DBT_DEVTYP_DEVICEINTERFACE);
             Marshal.Copy((devicePathName + "\0").ToCharArray(), 0, broadcast + 28, devicePathName.Length + 1);
-            Send(0x0219, (IntPtr)0x8004, broadcast); // DBT_DEVICEREMOVECOMPLETE
+            Send(0x0219, (IntPtr)DeviceManagement.DBT_DEVICEREMOVECOMPLETE, broadcast);
             Marshal.FreeHGlobal(broadcast);
         }
 
