@@ -33,6 +33,9 @@ namespace DraviLor.Tests
             // Mono keeps HKCU under ~/.mono/registry; the tests use a folder of their own.
             typeof(Microsoft.Win32.RegistryKey).Assembly.GetType("Microsoft.Win32.KeyHandler")
                 .GetField("user_store", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, Path.Combine(Folder, "registry"));
+            // The test host's folder is Application.StartupPath and holds no USBVP folder for a first
+            // run to copy, so the tests start as a later run does, with the user's folder there.
+            Directory.CreateDirectory(new Common().UserUSBVPFolderDir);
             File.WriteAllText(Log, "");
             dup2(open(Log, 0x401 /* O_WRONLY | O_APPEND */), 2);
         }
